@@ -236,7 +236,6 @@ namespace CustomAvatarAnimationSample
             // this size.
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
-            graphics.PreferMultiSampling = true;
 
             // Create an Avatar renderer. The renderer will take care
             // of positioning, animating, and drawing the Avatar model.
@@ -260,6 +259,16 @@ namespace CustomAvatarAnimationSample
             // FULLSCREEN
             graphics.IsFullScreen = true;
 
+        }
+
+        /// <summary>
+        /// Multisampling is asked for here, once the graphics device exists.
+        /// </summary>
+        protected override void Initialize()
+        {
+            graphics.PreferMultiSampling = true;
+            graphics.ApplyChanges();
+            base.Initialize();
         }
 
         #endregion
