@@ -1,5 +1,5 @@
 // Stand-in for XNA's avatar renderer. The avatar art and its renderer are not here: it keeps
-// the matrices and the animation it is given and draws nothing.
+// the matrices it is given and draws nothing.
 using System;
 
 namespace Microsoft.Xna.Framework.GamerServices
@@ -8,10 +8,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
         public AvatarRenderer(AvatarDescription avatarDescription)
         {
-            AvatarDescription = avatarDescription;
         }
-
-        public AvatarDescription AvatarDescription { get; }
 
         public Matrix World { get; set; }
 
@@ -19,21 +16,12 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public Matrix Projection { get; set; }
 
-        /// <summary>
-        /// The animation last drawn, whose pose a renderer would show.
-        /// </summary>
-        public IAvatarAnimation Animation { get; private set; }
-
-        public bool IsDisposed { get; private set; }
-
         public void Draw(IAvatarAnimation animation)
         {
-            Animation = animation;
         }
 
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }
