@@ -43,11 +43,8 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public AvatarAnimation(AvatarAnimationPreset animationPreset)
         {
-            Preset = animationPreset;
             Length = TimeSpan.FromSeconds(2 + (int)animationPreset);
         }
-
-        public AvatarAnimationPreset Preset { get; }
 
         public TimeSpan CurrentPosition { get; set; }
 
