@@ -267,22 +267,7 @@ namespace CustomAvatarAnimationSample.Tests
         [Fact]
         public void EachDeliveryMovesTheMissionsOnToTheEnd()
         {
-            IEnumerable Missions(GameRun run)
-            {
-                yield return run.PlayGame();
-                yield return run.Tap(Buttons.X);
-                for (int m = 1; m <= 5; m++)
-                {
-                    Assert.Equal(m, run.Get<float>("missnum"));
-                    Assert.Equal(1f, run.Get<float>("miss" + m + "targ"));
-                    run.MoveTo(run.Get<Vector3>("positionM" + m));
-                    yield return null;
-                    Assert.Equal(m * 10 + 1f, run.Get<float>("foundme"));
-                    Assert.Equal(1f, run.Get<float>("miss" + m + "fin"));
-                }
-                Assert.Equal(7f, run.Get<float>("missnum"));
-            }
-            Assert.True(PlayFullVersion(Missions));
+            Assert.True(PlayFullVersion(DeliverEverything));
         }
 
         [Fact]
@@ -290,15 +275,7 @@ namespace CustomAvatarAnimationSample.Tests
         {
             IEnumerable Finish(GameRun run, bool pressB)
             {
-                yield return run.PlayGame();
-                yield return run.Tap(Buttons.X);
-                for (int m = 1; m <= 5; m++)
-                {
-                    run.MoveTo(run.Get<Vector3>("positionM" + m));
-                    yield return null;
-                }
-                run.MoveTo(Vector3.Zero);
-                Assert.Equal(7f, run.Get<float>("missnum"));
+                yield return DeliverEverything(run);
                 yield return run.Until(() => run.Get<float>("fw2") == 1f && run.Get<float>("fw1") == 0f);
                 yield return run.Until(() => run.Get<float>("fw1") == 1f && run.Get<float>("fw2") == 0f);
                 if (pressB)
@@ -368,6 +345,25 @@ namespace CustomAvatarAnimationSample.Tests
                 Assert.Equal(TimeSpan.Zero, animations[(int)run.Get<AnimationType>("currentType")].CurrentPosition);
             }
             Assert.True(GameRun.Play(Walk));
+        }
+
+        /// <summary>
+        /// Starts the missions with X in the full version and makes each delivery in turn.
+        /// </summary>
+        private static IEnumerable DeliverEverything(GameRun run)
+        {
+            yield return run.PlayGame();
+            yield return run.Tap(Buttons.X);
+            for (int m = 1; m <= 5; m++)
+            {
+                Assert.Equal(m, run.Get<float>("missnum"));
+                Assert.Equal(1f, run.Get<float>("miss" + m + "targ"));
+                run.MoveTo(run.Get<Vector3>("positionM" + m));
+                yield return null;
+                Assert.Equal(m * 10 + 1f, run.Get<float>("foundme"));
+                Assert.Equal(1f, run.Get<float>("miss" + m + "fin"));
+            }
+            Assert.Equal(7f, run.Get<float>("missnum"));
         }
 
         private static SignedInGamer SignedInPlayerOne()
