@@ -58,12 +58,12 @@ namespace VirtualGamePad
         }
 
         /// <summary>
-        /// Trigger values run from 0 to 1.
+        /// Trigger values run from 0 to 1; SDL reads a trigger axis over its whole range.
         /// </summary>
         public void SetTriggers(float left, float right)
         {
-            SetAxis(TriggerLeft, left);
-            SetAxis(TriggerRight, right);
+            SetAxis(TriggerLeft, left * 2 - 1);
+            SetAxis(TriggerRight, right * 2 - 1);
         }
 
         public void Dispose()

@@ -182,6 +182,10 @@ namespace CustomAvatarAnimationSample.Tests
                 run.Pad.SetRightStick(Vector2.Zero);
 
                 run.Pad.SetTriggers(0, 1);
+                yield return run.Wait(3);
+                float distance = run.Get<float>("cameraDistance");
+                yield return null;
+                Assert.Equal(distance - 0.1f, run.Get<float>("cameraDistance"), 5);
                 yield return run.Wait(30);
                 Assert.Equal(1.5f, run.Get<float>("cameraDistance"));
                 run.Set("cameraDistance", 175f);
