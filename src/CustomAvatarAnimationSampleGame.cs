@@ -315,6 +315,8 @@ namespace CustomAvatarAnimationSample
             // random one, so the renderer is always replaced.
             if (avatarDescription.IsValid)
             {
+                // Any avatar loaded while this description was pending is replaced, so unload it first.
+                UnloadAvatar();
                 avatarRenderer = new AvatarRenderer(avatarDescription);
                 // The callback can run off the main thread. The projection copied here is whatever
                 // was set when it runs.
