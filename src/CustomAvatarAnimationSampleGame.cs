@@ -76,9 +76,9 @@ namespace CustomAvatarAnimationSample
         private SpriteFont font;
 
         private float modey = 0f;
-        private float cameraArc = MathHelper.Pi / 10;
-        private float cameraRotation = MathHelper.Pi;
-        private float cameraDistance = 3;
+        private float cameraArc = CameraDefaultArc;
+        private float cameraRotation = CameraDefaultRotation;
+        private float cameraDistance = CameraDefaultDistance;
 
         /// <summary>
         /// Starts in helicopter mode at speed 15, the same fallback trial players are held to.
