@@ -243,8 +243,7 @@ namespace CustomAvatarAnimationSample
             // The SignedInGamer.SignedIn event is raised when a player
             // signs in to the game. Add an event handler that
             // loads an Avatar for this signed in player.
-            GamerServicesComponent gsc = new GamerServicesComponent(this);
-            Components.Add(gsc);
+            Components.Add(new GamerServicesComponent(this));
 
 
             SignedInGamer.SignedIn += new EventHandler<SignedInEventArgs>(SignedInGamer_SignedIn);

@@ -77,7 +77,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         /// </summary>
         public static PlayerIndex GetPlayerIndex(LogicalGamerIndex index)
         {
-            return (PlayerIndex)(int)index;
+            return (PlayerIndex)index;
         }
     }
 }
