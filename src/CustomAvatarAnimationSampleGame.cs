@@ -400,7 +400,7 @@ namespace CustomAvatarAnimationSample
             CustomAvatarAnimationData customAvatarAnimationData = 
                    Content.Load<CustomAvatarAnimationData>("Walk");
             
-            animations[4] = new CustomAvatarAnimationPlayer(customAvatarAnimationData.Name,customAvatarAnimationData.Length,
+            animations[(int)AnimationType.Walk] = new CustomAvatarAnimationPlayer(customAvatarAnimationData.Name,customAvatarAnimationData.Length,
                    customAvatarAnimationData.Keyframes, customAvatarAnimationData.ExpressionKeyframes);
 
             // Must come after the animations are filled, because it indexes into the array.
